@@ -71,6 +71,9 @@ namespace GALVAFEN
         /// <param name="e"></param>
         private void App_Startup(object sender, StartupEventArgs e)
         {
+            // 语言资源：须在任何窗口和设置页读取资源之前合并
+            Resources.MergedDictionaries.Add(new ResourceDictionary() { Source = new Uri("pack://application:,,,/Lang/" + GALVAFEN.Properties.Settings.Default.Language + ".xaml") });
+
             //应用程序绝对路径
             if (System.Configuration.ConfigurationManager.AppSettings["IsWriteLog"] == "1")
             {

@@ -24,8 +24,8 @@ namespace GALVAFEN
             InitControlType();
             // These handlers touch controls only through Dispatcher.Invoke, so they can be raised
             // from any thread.
-            TheApp.TheNoloManager.F_OnDevBaterry += SetDeviceBaterry;
-            TheApp.TheNoloManager.F_OnDevConnected += SetDevConnected;
+            TheApp.TheValrevioManager.F_OnDevBaterry += SetDeviceBaterry;
+            TheApp.TheValrevioManager.F_OnDevConnected += SetDevConnected;
             this.DataContext = DeviceToolTipVM.CreateInstance();
         }
 
@@ -275,7 +275,7 @@ namespace GALVAFEN
             if (this.LabelHmd.Content == this.FindResource("UserBoot12_9"))
             {
                 short version, subVersion;
-                NoloDevice.GetDevVersion(ENoloDeviceType.eHmd, out version, out subVersion);
+                ValrevioDevice.GetDevVersion(ENoloDeviceType.eHmd, out version, out subVersion);
                 // A version of 0.0 is taken as no answer. Returning here also skips clearing the
                 // tooltip.
                 if (version != 0 || subVersion != 0)
@@ -297,7 +297,7 @@ namespace GALVAFEN
             if (this.LabelStation.Content != this.FindResource("UserBoot12_7"))
             {
                 short version, subVersion;
-                NoloDevice.GetDevVersion(ENoloDeviceType.eBaseStation, out version, out subVersion);
+                ValrevioDevice.GetDevVersion(ENoloDeviceType.eBaseStation, out version, out subVersion);
                 if (version != 0 || subVersion != 0)
                 {
                     DeviceToolTipVM.CreateInstance().Base = String.Format("V{0}.{1}", version, subVersion);
@@ -315,7 +315,7 @@ namespace GALVAFEN
             if (this.LabelLeftHand.Content != this.FindResource("UserBoot12_7"))
             {
                 short version, subVersion;
-                NoloDevice.GetDevVersion(ENoloDeviceType.eLeftController, out version, out subVersion);
+                ValrevioDevice.GetDevVersion(ENoloDeviceType.eLeftController, out version, out subVersion);
                 if (version != 0 || subVersion != 0)
                 {
                     DeviceToolTipVM.CreateInstance().Controler1 = String.Format("V{0}.{1}", version, subVersion);
@@ -333,7 +333,7 @@ namespace GALVAFEN
             if (this.LabelRightHand.Content != this.FindResource("UserBoot12_7"))
             {
                 short version, subVersion;
-                NoloDevice.GetDevVersion(ENoloDeviceType.eRightController, out version, out subVersion);
+                ValrevioDevice.GetDevVersion(ENoloDeviceType.eRightController, out version, out subVersion);
                 if (version != 0 || subVersion != 0)
                 {
                     DeviceToolTipVM.CreateInstance().Controler2 = String.Format("V{0}.{1}", version, subVersion);

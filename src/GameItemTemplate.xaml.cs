@@ -1,4 +1,5 @@
-using NoloWpfCommon;
+using GALVAFEN.CoreFiles;
+using ValrevioWpfCommon;
 using System;
 using System.Diagnostics;
 using System.Windows;

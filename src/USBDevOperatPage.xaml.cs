@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using GALVAFEN.Common;
 using GALVAFEN.CoreFiles;
 using GALVAFEN.DataMode;
 using GALVAFEN.Dialogs;

@@ -86,9 +86,9 @@ namespace GALVAFEN
             // dispatcher and blocks the caller until it finishes.
             this.Dispatcher.Invoke((Action)(() =>
             {
-                // eOtherDevice keeps the previous type and label but still drives the tab
+                // eDefaultDevice keeps the previous type and label but still drives the tab
                 // selection below.
-                if (eDevType != EDevType.eOtherDevice)
+                if (eDevType != EDevType.eDefaultDevice)
                 {
                     CurrentType = eDevType;
 
@@ -132,7 +132,7 @@ namespace GALVAFEN
         {
             // Packet-loss logging stays on until the disconnect handler saves the debug data and
             // turns it off.
-            NoloDevice.SetConfig_Bool("bLogPackLost", true);
+            ValrevioDevice.SetConfig_Bool("bLogPackLost", true);
             try
             {
                 if (TheApp.TheMainPage.m_USBManager.EUType == EDevType.ePSVRDevice)
@@ -180,7 +180,7 @@ namespace GALVAFEN
 
         void OnDisConnectClicked(object sender, RoutedEventArgs e)
         {
-            ResultHandData rhd = NoloDevice.GetRunDbgData();
+            ResultHandData rhd = ValrevioDevice.GetRunDbgData();
 
             // Only the file is created here. The GALVAFEN folder under local application data must
             // already exist.
@@ -193,7 +193,7 @@ namespace GALVAFEN
 
             // Replaces any earlier contents, so only the latest session's debug data is kept.
             File.WriteAllText(sLogFile, JsonConvert.SerializeObject(rhd));
-            NoloDevice.SetConfig_Bool("bLogPackLost", false);
+            ValrevioDevice.SetConfig_Bool("bLogPackLost", false);
 
             try
             {

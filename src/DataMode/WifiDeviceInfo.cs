@@ -4,22 +4,6 @@ using System.Windows;
 
 namespace GALVAFEN.DataMode
 {
-    /// <summary>
-    /// Filled by JSON deserialization of what the headset reports. Keys it does not send stay null.
-    /// </summary>
-    public class PhoneNameStruct
-    {
-        public string device;
-        public string model;
-        public string serial;
-        public string valrevioSupport;
-        public string packagename;
-        public string activity;
-        public string ALVRcode;
-        public string viveMag;
-        public string channel;
-    }
-
     public class WifiDeviceInfo
     {
         public PhoneNameStruct PNS;

@@ -2,7 +2,7 @@ using System.Diagnostics;
 using System.Windows; 
 using System.Windows.Controls; 
 using System.Windows.Input; 
-using NoloWpfCommon; 
+using ValrevioWpfCommon; 
 
 namespace GALVAFEN.Dialogs 
 { 

@@ -1,4 +1,4 @@
-using GALVAFEN.CoreFiles.TheApp;
+using static GALVAFEN.CoreFiles.TheApp;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -8,7 +8,7 @@ using System.IO;
 using System.Diagnostics;
 using System.Windows.Forms;
 using NOLOVR;
-using NoloWpfCommon;
+using ValrevioWpfCommon;
 
 namespace GALVAFEN.Dialogs
 {
@@ -101,13 +101,13 @@ namespace GALVAFEN.Dialogs
                     NeedRecData = false;
                 }
                 StartRecDataBtn.Content = "结束监听";
-                TheNoloManager.A_OnNewData += NewDataCallback;
+                TheValrevioManager.A_OnNewData += NewDataCallback;
             }
             else
             {
                 StartRecDataBtn.Content = "开始监听";
                 // Unsubscribed before the writer is closed so no new rows are queued against it.
-                TheNoloManager.A_OnNewData -= NewDataCallback;
+                TheValrevioManager.A_OnNewData -= NewDataCallback;
 
                 if (m_FileStream != null)
                 {
@@ -338,12 +338,12 @@ namespace GALVAFEN.Dialogs
         {
             if (IsRecRawData == true)
             {
-                NoloDevice.StopRecRawData();
+                ValrevioDevice.StopRecRawData();
                 RecRawDataBtn.Content = "记录原始数据";
             }
             else
             {
-                NoloDevice.StartRecRawData(EditSaveRawDataPath.Text);            
+                ValrevioDevice.StartRecRawData(EditSaveRawDataPath.Text);            
                 RecRawDataBtn.Content = "停止记录数据";
             }
             IsRecRawData = !IsRecRawData;
@@ -371,7 +371,7 @@ namespace GALVAFEN.Dialogs
             if(IsRunRawData == true)
             {
                 // Stopping replay returns the device to USB data mode.
-                NoloDevice.EnableUsbDataMode();
+                ValrevioDevice.EnableUsbDataMode();
                 Console.WriteLine("使用USB 模式接收数据2");
                 RunRawDataBtn.Content = "开始运行";
             }
@@ -384,7 +384,7 @@ namespace GALVAFEN.Dialogs
                     return;
                 }
 
-                NoloDevice.EnalebFileDataMode(EditRunRawDataPath.Text);
+                ValrevioDevice.EnalebFileDataMode(EditRunRawDataPath.Text);
                 RunRawDataBtn.Content = "停止运行";
             }
             IsRunRawData = !IsRunRawData;
@@ -395,14 +395,14 @@ namespace GALVAFEN.Dialogs
         {
             if(IsLogPackLost == true)
             {
-                NoloDevice.SetConfig_Bool("bLogPackLost", false);
+                ValrevioDevice.SetConfig_Bool("bLogPackLost", false);
                 LogPackLostBtn.Content = "统计丢包";
             }
             else
             {
-                NoloDevice.SetConfig_Bool("bLogPackLost", true);
+                ValrevioDevice.SetConfig_Bool("bLogPackLost", true);
                 // Starting also turns on debug output; stopping clears only the config flag.
-                NoloDevice.SetEnableNoloDebug(true);              
+                ValrevioDevice.SetEnableNoloDebug(true);              
                 LogPackLostBtn.Content = "停止统计";
             }
             IsLogPackLost = !IsLogPackLost;

@@ -1,5 +1,4 @@
 using GALVAFEN.Utils;
-using OAUS.Core.Config;
 using System;
 using System.Windows;
 using System.Windows.Controls;

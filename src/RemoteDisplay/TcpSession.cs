@@ -7,7 +7,6 @@ using System.Text.RegularExpressions;
 using GALVAFEN.CoreFiles;
 using GALVAFEN.DataMode;
 using GALVAFEN.Properties;
-using GALVAFEN.TipPage;
 
 namespace GALVAFEN.RemoteDisplay
 {

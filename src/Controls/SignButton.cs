@@ -1,0 +1,9 @@
+using System.Windows.Controls;
+
+namespace GALVAFEN.Controls
+{
+    // SHELL (issue 3)
+    public class SignButton : Button
+    {
+    }
+}
