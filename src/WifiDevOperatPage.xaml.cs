@@ -800,6 +800,9 @@ namespace GALVAFEN
             Settings.Default.AutoConnectWifiDevID = SelectDev.GetDevID();
             LogHelper.WriteLog("HandConnect Watch Dev:" + Settings.Default.AutoConnectWifiDevID);
             TheApp.TheSaveTallyHttpClient.TheSaveTallyEquipment.connecttime = DateTime.Now.Year + "-" + DateTime.Now.Month + "-" + DateTime.Now.Day + " " + DateTime.Now.Hour + ":" + DateTime.Now.Minute + ":" + DateTime.Now.Second;
+            // 同USB页：设备类型有值时断开和关闭应用才上报
+            TheApp.TheSaveTallyHttpClient.saveTallyGame.equipmenttype = SelectDev.WifiDevType.ToString();
+            TheApp.TheSaveTallyHttpClient.TheSaveTallyEquipment.equipmenttype = SelectDev.WifiDevType.ToString();
 
             this.WifiDevComBox.IsEnabled = false;
         }

@@ -568,8 +568,9 @@ namespace GALVAFEN.Pages
 
         private void ConnectOrDisC()
         {
-            // Toggles on the current connection state, not on which button was checked.
-            if (!connected)
+            // Follows the button just checked: On connects, Off disconnects (a no-op when not
+            // connected, e.g. after a restart with SetAudio still true).
+            if (ypcjOn.IsChecked == true)
             {
                 var codecs = ReflectionHelper.CreateAllInstancesOf<INetworkChatCodec>();
                 foreach (var codec in codecs)
