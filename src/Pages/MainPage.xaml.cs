@@ -63,6 +63,7 @@ namespace GALVAFEN.Pages
 
         private void OnPageLoaded(object sender, RoutedEventArgs e)
         {
+            GameList.ItemsSource = ValrevioWpfCommon.ApplicationsItem.GetSteamVRApps(Properties.Settings.Default.Language);
         }
     }
 }

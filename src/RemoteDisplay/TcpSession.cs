@@ -108,6 +108,11 @@ namespace GALVAFEN.RemoteDisplay
             {
                 Console.WriteLine("缓冲区溢出了");
             }
+            else
+            {//读到0字节：一体机已断开连接
+                ThePCServerTcp.CloseSession();
+                return;
+            }
 
             // 清空
             m_sbReceivData.Clear(); 
