@@ -54,7 +54,6 @@ namespace GALVAFEN
         public WifiDevOperatPage(HuaveiVR2Manager USBManager,ALVRListener AlvrListener)
         {
             this.InitializeComponent();
-            this.DataContext = new MainViewModel();
 
             this.ShowValrevioConnectUI(EButtonShowStatus.eDisConnected);
 
