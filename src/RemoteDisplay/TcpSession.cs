@@ -109,7 +109,8 @@ namespace GALVAFEN.RemoteDisplay
                 Console.WriteLine("缓冲区溢出了");
             }
             else
-            {//读到0字节：一体机已断开连接
+            {
+                // 读到0字节：一体机已断开连接
                 ThePCServerTcp.CloseSession();
                 return;
             }
