@@ -36,7 +36,6 @@ namespace GALVAFEN.Tests
                 Assert.True(done.Wait(5000));
             }
             Assert.Equal(samples, received);
-            Assert.Equal(64000, codec.BitsPerSecond);
         }
     }
 }

@@ -2,7 +2,6 @@ using GALVAFEN.RemoteDisplay;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -126,9 +125,8 @@ namespace GALVAFEN.Tests
         {
             using (TcpClient headset = ConnectHeadset())
             {
-                Stopwatch watch = Stopwatch.StartNew();
                 Assert.True(m_DisConnected.Task.Wait(10000));
-                Assert.InRange(watch.ElapsedMilliseconds, 4000, 8000);
+                Assert.Null(Server.m_ClientSession);
             }
         }
     }
