@@ -27,7 +27,8 @@ namespace GALVAFEN.Tests
                 File.WriteAllText(steam.PathOf("config/appconfig.json"), "{\"manifest_paths\":["
                     + Newtonsoft.Json.JsonConvert.ToString(Path.Combine(games, "broken.vrmanifest")) + ","
                     + Newtonsoft.Json.JsonConvert.ToString(Path.Combine(games, "missing.vrmanifest")) + ","
-                    + Newtonsoft.Json.JsonConvert.ToString(Path.Combine(games, "game.vrmanifest")) + "]}");
+                    + Newtonsoft.Json.JsonConvert.ToString(Path.Combine(games, "game.vrmanifest")) + ","
+                    + Newtonsoft.Json.JsonConvert.ToString(Path.Combine(tools, "tools.vrmanifest")) + "]}");
 
                 List<ApplicationsItem> apps = ApplicationsItem.GetSteamVRApps("zh_CN");
 

@@ -73,6 +73,7 @@ namespace GALVAFEN.Tests
                 Directory.CreateDirectory(tools);
                 File.WriteAllText(Path.Combine(tools, "tools.vrmanifest"),
                     "{\"applications\":[{\"app_key\":\"openvr.tool.room\",\"launch_type\":\"url\",\"url\":\"steam://launch/1/VR\",\"strings\":{\"zh_cn\":{\"name\":\"房间设置\"}}}]}");
+                File.WriteAllText(steam.PathOf("config/appconfig.json"), "{\"manifest_paths\":[" + JsonConvert.ToString(Path.Combine(tools, "tools.vrmanifest")) + "]}");
 
                 Server.SendAudioConfig("True", true);
                 Server.TaskSendGameList(true);

@@ -110,8 +110,11 @@ namespace GALVAFEN.RemoteDisplay
             }
             else
             {
-                // 读到0字节：一体机已断开连接
-                ThePCServerTcp.CloseSession();
+                // 读到0字节：一体机已断开连接；已被新连接取代的会话由服务关闭过了
+                if (ThePCServerTcp.m_ClientSession == this)
+                {
+                    ThePCServerTcp.CloseSession();
+                }
                 return;
             }
 

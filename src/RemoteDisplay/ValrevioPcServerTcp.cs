@@ -127,6 +127,11 @@ namespace GALVAFEN.RemoteDisplay
         /// </summary>
         public void OnHeartBeat(WifiDeviceInfo info)
         {
+            // 解析不了的心跳不进设备列表（同ALVRListener）
+            if (info.PNS == null)
+            {
+                return;
+            }
             TheConncet?.Invoke(info);
 
             ToolWndViewModel vm = ToolWndViewModel.CreateInstance();

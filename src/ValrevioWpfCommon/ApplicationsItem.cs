@@ -23,8 +23,8 @@ namespace ValrevioWpfCommon
         public string name { get; set; }
 
         /// <summary>
-        /// 已安装的SteamVR应用：Steam的config/appconfig.json中manifest_paths列出的清单，再加上
-        /// steamapps/common/SteamVR下SteamVR自带的清单。没有launch_type的不能启动，不列出；app_key重复时取先读到的。
+        /// 已安装的SteamVR应用：Steam的config/appconfig.json中manifest_paths列出的清单。
+        /// 没有launch_type的不能启动，不列出；app_key重复时取先读到的。
         /// language为"zh_CN"/"en_US"；未安装Steam时为空列表
         /// </summary>
         public static List<ApplicationsItem> GetSteamVRApps(string language)
@@ -45,12 +45,6 @@ namespace ValrevioWpfCommon
             catch (Exception)
             {
                 // 没有或读不了appconfig.json
-            }
-
-            string steamVRDir = Path.Combine(steamPath, "steamapps", "common", "SteamVR");
-            if (Directory.Exists(steamVRDir))
-            {
-                manifests.AddRange(Directory.GetFiles(steamVRDir, "*.vrmanifest", SearchOption.AllDirectories));
             }
 
             foreach (string manifest in manifests)
