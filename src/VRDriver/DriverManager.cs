@@ -5,6 +5,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using GALVAFEN.CoreFiles;
 using GALVAFEN.DataMode;
+using GALVAFEN.Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using ValrevioWpfCommon;
@@ -131,6 +132,7 @@ namespace GALVAFEN.VRDriver
                 LogHelper.WriteLog("InstallDriver " + devType, ex);
                 return EDriverError.eConfigFailed;
             }
+            SteamVRSettingManager.CheckSteamCharpter();
             return EDriverError.NONE;
         }
 

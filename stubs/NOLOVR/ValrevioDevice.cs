@@ -1,4 +1,4 @@
-// 替身：跟踪套件SDK（NOLOVR）的设备接口ValrevioDevice，代替封装原生驱动的原SDK；没有设备时报告无设备，测试可告诉它接入了什么。
+// 替身：跟踪套件SDK（NOLOVR）的设备接口ValrevioDevice，代替封装原生驱动的原SDK；没有设备时报告无设备，测试可告诉它接入了什么；只把参数交给设备的调用没有设备就什么也不做。
 using System.Collections.Generic;
 
 namespace NOLOVR
@@ -6,41 +6,17 @@ namespace NOLOVR
     /// <summary>
     /// 跟踪套件SDK的替身（原SDK封装设备的原生驱动，无法获得）。
     /// 没有原生驱动就没有设备：打开后报告无设备连接、版本0.0、无调试记录；
-    /// 它保存传入的配置开关、数据模式与文件路径，并提供设备管理类轮询所需的打开、关闭、连接设备、电量与逐帧数据。
+    /// 配置开关、头显中心、调试开关、数据模式与原始数据记录都交给设备，没有设备时这些调用什么也不做。
     /// 测试用SetAttachedDevice/AddNoloData代替原生驱动报告接入的设备和收到的数据。
     /// NoloDevice是它的旧名，调用处已统一为ValrevioDevice。
     /// </summary>
     public static class ValrevioDevice
     {
-        /// <summary>
-        /// 数据来源：USB接收器、一体机的UDP数据、原始数据文件回放
-        /// </summary>
-        internal enum EDataMode
-        {
-            eUsb,
-            eUdp,
-            eFile
-        }
-
         private static readonly object s_Lock = new object();
-        private static readonly Dictionary<string, bool> s_Config = new Dictionary<string, bool>();
         private static readonly Queue<NoloData> s_NewData = new Queue<NoloData>();
         private static bool s_Opened;
         private static ENoloDeviceType s_Attached = ENoloDeviceType.eUnknownDevice;
         private static int s_StationBattery, s_LeftBattery, s_RightBattery;
-
-        internal static EDataMode DataMode { get; private set; } = EDataMode.eUsb;
-        /// <summary>
-        /// UDP模式时为一体机IP，文件模式时为回放文件
-        /// </summary>
-        internal static string DataSource { get; private set; }
-        /// <summary>
-        /// 正在记录原始数据的文件，未记录时为null
-        /// </summary>
-        internal static string RawDataPath { get; private set; }
-        internal static bool ZMQDataEnabled { get; private set; }
-        internal static bool NoloDebugEnabled { get; private set; }
-        internal static NVector3 HmdTrackingCenter { get; private set; } = new NVector3();
 
         public static void OpenValrevioDevice()
         {
@@ -122,20 +98,14 @@ namespace NOLOVR
 
         public static void SetConfig_Bool(string key, bool value)
         {
-            lock (s_Lock)
-            {
-                s_Config[key] = value;
-            }
         }
 
         public static void SetHmdTrackingCenter(ref NVector3 center)
         {
-            HmdTrackingCenter = new NVector3 { x = center.x, y = center.y, z = center.z };
         }
 
         public static void SetEnableNoloDebug(bool enable)
         {
-            NoloDebugEnabled = enable;
         }
 
         /// <summary>
@@ -143,41 +113,26 @@ namespace NOLOVR
         /// </summary>
         public static void EnableZMQData(bool enable)
         {
-            ZMQDataEnabled = enable;
         }
 
         public static void EnableUsbDataMode()
         {
-            SetDataMode(EDataMode.eUsb, null);
         }
 
         public static void EnableUDPDateMode(string ip)
         {
-            SetDataMode(EDataMode.eUdp, ip);
         }
 
         public static void EnalebFileDataMode(string path)
         {
-            SetDataMode(EDataMode.eFile, path);
         }
 
         public static void StartRecRawData(string path)
         {
-            RawDataPath = path;
         }
 
         public static void StopRecRawData()
         {
-            RawDataPath = null;
-        }
-
-        private static void SetDataMode(EDataMode mode, string source)
-        {
-            lock (s_Lock)
-            {
-                DataMode = mode;
-                DataSource = source;
-            }
         }
 
         /// <summary>
