@@ -40,10 +40,10 @@ namespace GALVAFEN
 
             LogHelper.WriteLog(ex.StackTrace);
             // When IsTerminating is true the runtime ends the process anyway; Shutdown only lets
-            // the app close first.
+            // the app close first. It must run on the UI thread.
             if (e.IsTerminating)
             {
-                Shutdown();
+                Dispatcher.Invoke(() => Shutdown());
             }
         }
 

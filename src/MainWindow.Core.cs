@@ -88,7 +88,7 @@ namespace GALVAFEN
             
             saveTallyGalvaFen.macip = CommonFun.GetMacAddr();
 
-            saveTallyGalvaFen.opentime = DateTime.Now.Year + "-" + DateTime.Now.Month + "-" + DateTime.Now.Day + " " + DateTime.Now.Hour + ":" + DateTime.Now.Minute + ":" + DateTime.Now.Second;
+            saveTallyGalvaFen.opentime = SaveTallyHttpClient.NowString();
 
             saveTallyGalvaFen.versioncode = CoreFiles.TheApp.AppVersion();
 
@@ -185,9 +185,9 @@ namespace GALVAFEN
                             break;
                         }
                     }
-                    CloseAppAll();
                 }
-               
+                // Keeping the updater running still closes this app with the full cleanup.
+                CloseAppAll();
             }
             else
             {
@@ -229,7 +229,7 @@ namespace GALVAFEN
                                 // A game that was started but never stopped is closed with the
                                 // current time, in the same unpadded year-month-day
                                 // hour:minute:second form. For example, 9:05:03 becomes "9:5:3".
-                                SaveTallyGameList.GameStop = DateTime.Now.Year + "-" + DateTime.Now.Month + "-" + DateTime.Now.Day + " " + DateTime.Now.Hour + ":" + DateTime.Now.Minute + ":" + DateTime.Now.Second;
+                                SaveTallyGameList.GameStop = SaveTallyHttpClient.NowString();
 
                             }
                             // One saveTallyGame object is reused for every game. Its fields are
@@ -276,7 +276,7 @@ namespace GALVAFEN
                 
                 }
 
-                  saveTallyGalvaFen.closetime = DateTime.Now.Year + "-" + DateTime.Now.Month + "-" + DateTime.Now.Day + " " + DateTime.Now.Hour + ":" + DateTime.Now.Minute + ":" + DateTime.Now.Second;
+                  saveTallyGalvaFen.closetime = SaveTallyHttpClient.NowString();
 
 
 
@@ -311,7 +311,7 @@ namespace GALVAFEN
                         }
                     }
 
-                    CoreFiles.TheApp.TheSaveTallyHttpClient.TheSaveTallyEquipment.breaktime = DateTime.Now.Year + "-" + DateTime.Now.Month + "-" + DateTime.Now.Day + " " + DateTime.Now.Hour + ":" + DateTime.Now.Minute + ":" + DateTime.Now.Second;
+                    CoreFiles.TheApp.TheSaveTallyHttpClient.TheSaveTallyEquipment.breaktime = SaveTallyHttpClient.NowString();
                     CoreFiles.TheApp.TheSaveTallyHttpClient.PostData("tally/saveTallyEquipment", JsonConvert.SerializeObject(CoreFiles.TheApp.TheSaveTallyHttpClient.TheSaveTallyEquipment));
 
                 }
@@ -805,7 +805,7 @@ namespace GALVAFEN
         {
             RootGraphicsCards rootGraphicsCards = null;
             // The cached list lives under LocalAppData\GALVAFEN. On first use it is seeded from the
-            // bundled Assets copy, whose relative path resolves against the working directory.
+            // bundled Assets copy beside the exe.
             String filePath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "/GALVAFEN/Graphicscard.json";
             if (!Directory.Exists(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "/GALVAFEN"))
             {
@@ -813,7 +813,7 @@ namespace GALVAFEN
             }
             if (!File.Exists(filePath))
             {
-                File.Copy("Assets\\Graphicscard.json", filePath);
+                File.Copy(AppDomain.CurrentDomain.BaseDirectory + "Assets\\Graphicscard.json", filePath);
             }
             try
             {
@@ -857,7 +857,8 @@ namespace GALVAFEN
                         }
                     }
                 }
-
+                vidcntrlCol.Dispose();
+                vidcntrl.Dispose();
             }
 
             

@@ -237,7 +237,7 @@ namespace GALVAFEN
             TheApp.TheSaveTallyHttpClient.TheSaveTallyEquipment.equipmenttype= TheApp.TheUsbDevPage.m_USBManager.EUType == EDevType.ePSVRDevice ? "PSVR" : "华为VR2";
             TheApp.TheSaveTallyHttpClient.TheSaveTallyEquipment.connectstatus = "1";
             // The parts are not zero-padded, so month 3, day 5 at 9:07:02 gives "-3-5 9:7:2".
-            TheApp.TheSaveTallyHttpClient.TheSaveTallyEquipment.connecttime = DateTime.Now.Year + "-" + DateTime.Now.Month + "-" + DateTime.Now.Day + " " + DateTime.Now.Hour + ":" + DateTime.Now.Minute + ":" + DateTime.Now.Second;
+            TheApp.TheSaveTallyHttpClient.TheSaveTallyEquipment.connecttime = SaveTallyHttpClient.NowString();
             if (TheApp.TheUsbDevPage.m_USBManager.EUType == EDevType.ePSVRDevice)
             {
                 TheApp.TheDriverManager.SetCursorPos();
@@ -279,7 +279,7 @@ namespace GALVAFEN
             await Task.Run(() =>
             {
  
-                    TheApp.TheSaveTallyHttpClient.TheSaveTallyEquipment.breaktime = DateTime.Now.Year + "-" + DateTime.Now.Month + "-" + DateTime.Now.Day + " " + DateTime.Now.Hour + ":" + DateTime.Now.Minute + ":" + DateTime.Now.Second;
+                    TheApp.TheSaveTallyHttpClient.TheSaveTallyEquipment.breaktime = SaveTallyHttpClient.NowString();
                   
                     // Equipment type is null until a start has run, and then nothing is posted,
                     // but breaktime is still set.

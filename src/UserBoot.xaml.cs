@@ -419,11 +419,10 @@ namespace GALVAFEN
                 Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "/GALVAFEN");
             }
             // The bundled list is copied only when no local copy exists, so an existing local file
-            // is never refreshed here. The source path is relative, so it resolves against the
-            // current working directory, not the exe folder.
+            // is never refreshed here. The source is the copy beside the exe.
             if (!File.Exists(dirpath))
             {
-                File.Copy("Assets\\Graphicscard.json", dirpath);
+                File.Copy(AppDomain.CurrentDomain.BaseDirectory + "Assets\\Graphicscard.json", dirpath);
                 LogHelper.WriteLog("引导拷贝Graphicscard.json到/GALVAFEN/Graphicscard.json");
             }
             RootGraphicsCards rootgraphicscards = null;
@@ -435,7 +434,8 @@ namespace GALVAFEN
             if (rootgraphicscards != null)
             {
                 ManagementObjectSearcher searcher = new ManagementObjectSearcher("select * from Win32_VideoController");
-                foreach (ManagementObject mo in searcher.Get())
+                ManagementObjectCollection moc = searcher.Get();
+                foreach (ManagementObject mo in moc)
                 {
                     // Name and Description are joined so that a brand or model number found in
                     // either one counts. The text boxes are overwritten for every controller, so
@@ -464,8 +464,7 @@ namespace GALVAFEN
                             // "42" + "." + "50" = "442.50". This form is compared against the list
                             // entries. The second part needs at least two digits, and the text
                             // must end in two digit groups. Otherwise Substring or the [1] index
-                            // throws. The exception leaves JianCe, and only the call in
-                            // Button_Click catches it.
+                            // throws. The exception leaves JianCe, and both callers catch it.
                             string[] driversbanben = System.Text.RegularExpressions.Regex.Match(DriverVersion, @"\d{1,5}.\d{1,5}$").Value.Split('.');
                             haveDriversName = driversbanben[0].Substring(driversbanben[0].Length - 1, 1) + driversbanben[1].Substring(0, 2) + "." + driversbanben[1].Substring(2);
                             YESAMD = false;
@@ -561,6 +560,8 @@ namespace GALVAFEN
                         break;
                     }
                 }
+                moc.Dispose();
+                searcher.Dispose();
                 if (bxianka)
                 {
                     s2.Visibility = Visibility.Visible;
@@ -721,7 +722,7 @@ namespace GALVAFEN
                     s44.Visibility = Visibility.Visible;
                     refBtn_Copy.Visibility = Visibility.Visible;
                 }
-
+                registryKey_steam.Close();
             }
 
             // When the vrmonitor protocol is not registered, the code falls back to the Steam
@@ -803,7 +804,7 @@ namespace GALVAFEN
                     bNext = false;
                     s55.Visibility = Visibility.Visible;
                 }
-
+                vrmonitorRegistryKey_steam.Close();
             }
 
             // The success layout hides the whole recommendation column. It then moves the Steam
@@ -904,9 +905,9 @@ namespace GALVAFEN
             }
             else
             {
-                // Unlike the call in Button_Click, this call has no try block, so an exception
-                // from the driver parsing is not caught here.
-                JianCe();
+                // As in Button_Click, a failed check is shown as a message.
+                try { JianCe(); }
+                catch (Exception ex) { MessageBox.Show(ex.Message); }
             }
         }
         //设置驱动程序

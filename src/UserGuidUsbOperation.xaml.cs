@@ -170,7 +170,7 @@ namespace GALVAFEN
 
             TheApp.TheSaveTallyHttpClient.TheSaveTallyEquipment.connectstatus = "1";
             // Fields are not zero-padded, so 9:05:08 is written as "9:5:8".
-            TheApp.TheSaveTallyHttpClient.TheSaveTallyEquipment.connecttime = DateTime.Now.Year + "-" + DateTime.Now.Month + "-" + DateTime.Now.Day + " " + DateTime.Now.Hour + ":" + DateTime.Now.Minute + ":" + DateTime.Now.Second;
+            TheApp.TheSaveTallyHttpClient.TheSaveTallyEquipment.connecttime = SaveTallyHttpClient.NowString();
 
             if (TheApp.TheMainPage.m_USBManager.EUType == EDevType.ePSVRDevice)
             {

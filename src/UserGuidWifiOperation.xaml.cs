@@ -88,7 +88,7 @@ namespace GALVAFEN
             TheApp.TheWifiDevPage.UserBootConnect(wi);
 
             // Same unpadded time format as the USB page.
-            TheApp.TheSaveTallyHttpClient.TheSaveTallyEquipment.connecttime = DateTime.Now.Year + "-" + DateTime.Now.Month + "-" + DateTime.Now.Day + " " + DateTime.Now.Hour + ":" + DateTime.Now.Minute + ":" + DateTime.Now.Second;
+            TheApp.TheSaveTallyHttpClient.TheSaveTallyEquipment.connecttime = SaveTallyHttpClient.NowString();
         }
     }
 }

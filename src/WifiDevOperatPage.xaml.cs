@@ -527,7 +527,7 @@ namespace GALVAFEN
             {
                 // Fields are not zero-padded, so single-digit months, days, hours, minutes and
                 // seconds appear as one digit.
-                TheApp.TheSaveTallyHttpClient.TheSaveTallyEquipment.breaktime = DateTime.Now.Year + "-" + DateTime.Now.Month + "-" + DateTime.Now.Day + " " + DateTime.Now.Hour + ":" + DateTime.Now.Minute + ":" + DateTime.Now.Second;
+                TheApp.TheSaveTallyHttpClient.TheSaveTallyEquipment.breaktime = SaveTallyHttpClient.NowString();
                 if (TheApp.TheSaveTallyHttpClient.TheSaveTallyEquipment.equipmenttype != null)
                 {
                     if (TheApp.TheWifiDevPage != null)
@@ -799,7 +799,7 @@ namespace GALVAFEN
             // and OnRemoteReturnToUnity clear it so that polling does not reconnect on its own.
             Settings.Default.AutoConnectWifiDevID = SelectDev.GetDevID();
             LogHelper.WriteLog("HandConnect Watch Dev:" + Settings.Default.AutoConnectWifiDevID);
-            TheApp.TheSaveTallyHttpClient.TheSaveTallyEquipment.connecttime = DateTime.Now.Year + "-" + DateTime.Now.Month + "-" + DateTime.Now.Day + " " + DateTime.Now.Hour + ":" + DateTime.Now.Minute + ":" + DateTime.Now.Second;
+            TheApp.TheSaveTallyHttpClient.TheSaveTallyEquipment.connecttime = SaveTallyHttpClient.NowString();
             // 同USB页：设备类型有值时断开和关闭应用才上报
             TheApp.TheSaveTallyHttpClient.saveTallyGame.equipmenttype = SelectDev.WifiDevType.ToString();
             TheApp.TheSaveTallyHttpClient.TheSaveTallyEquipment.equipmenttype = SelectDev.WifiDevType.ToString();

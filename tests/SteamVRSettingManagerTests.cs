@@ -51,6 +51,26 @@ namespace GALVAFEN.Tests
             }
         }
 
+        [Fact]
+        public void ChaperoneIsCopiedFromBesideTheExeWhateverTheWorkingDirectory()
+        {
+            using (SteamFolder steam = new SteamFolder())
+            {
+                string workingDirectory = Environment.CurrentDirectory;
+                Environment.CurrentDirectory = steam.Root;
+                try
+                {
+                    SteamVRSettingManager.CheckSteamCharpter();
+                }
+                finally
+                {
+                    Environment.CurrentDirectory = workingDirectory;
+                }
+
+                Assert.True(File.Exists(steam.PathOf("config/chaperone_info.vrchap")));
+            }
+        }
+
         /// <summary>
         /// A file that is already right, or that cannot be read as the settings, is not rewritten
         /// (not even reformatted), and a missing file is not created.

@@ -21,6 +21,8 @@ namespace GALVAFEN.Dialogs
             // The view model is a process-wide singleton that outlives this window. It must be
             // bound before test() fills it.
             this.DataContext = PerformanceDTVM.CreateInstance();
+            // However the window is closed, the next CreateInstance builds a fresh one.
+            this.Closed += (s, e) => _Singleton = null;
             test();
         }
 
@@ -39,8 +41,16 @@ namespace GALVAFEN.Dialogs
                 string loaddata = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "/GALVAFEN/ResultHandData.json";
                 if (File.Exists(loaddata))
                 {
-                    ResultHandData = Newtonsoft.Json.JsonConvert.DeserializeObject<NOLOVR.ResultHandData>(File.ReadAllText(loaddata));
-                    if (ResultHandData.DataCount == 0)
+                    // An empty file reads as null and a damaged one throws; both show as no data.
+                    try
+                    {
+                        ResultHandData = Newtonsoft.Json.JsonConvert.DeserializeObject<NOLOVR.ResultHandData>(File.ReadAllText(loaddata));
+                    }
+                    catch (Newtonsoft.Json.JsonException)
+                    {
+                        ResultHandData = null;
+                    }
+                    if (ResultHandData == null || ResultHandData.DataCount == 0)
                     {
                         NODATA();
                         return;
@@ -232,8 +242,9 @@ namespace GALVAFEN.Dialogs
         }
 
         /// <summary>
-        /// A closed WPF window cannot be shown again. The singleton is therefore cleared, so the
-        /// next CreateInstance builds a fresh window that re-reads the data.
+        /// A closed WPF window cannot be shown again. The singleton is therefore cleared, here and
+        /// by the Closed handler, so the next CreateInstance builds a fresh window that re-reads
+        /// the data.
         /// </summary>
         private void OnCloseBtnClicked(object sender, RoutedEventArgs e)
         {
@@ -252,7 +263,7 @@ namespace GALVAFEN.Dialogs
         private static PerformanceDiagnosticTool _Singleton = null;
         private static object SingletonLock = new Object();
         /// <summary>
-        /// Double-checked creation. The instance lives until the close button clears it.
+        /// Double-checked creation. The instance lives until the window is closed.
         /// </summary>
         public static PerformanceDiagnosticTool CreateInstance()
         {

@@ -15,6 +15,8 @@ namespace GALVAFEN.RemoteDisplay
         const int BufferSize = 8 * 1024;
         byte[] m_ReceiveBuffer = new byte[BufferSize];
         StringBuilder m_sbReceivData = new StringBuilder();
+        // 跨两次读取的多字节字符由解码器接上
+        Decoder m_Decoder = Encoding.UTF8.GetDecoder();
 
         public TcpClient TheTcpClient;
         NetworkStream TheStream;
@@ -90,7 +92,9 @@ namespace GALVAFEN.RemoteDisplay
             {
                 // 将接收到的数据取出来
 
-                m_sbReceivData.Append(Encoding.UTF8.GetString(m_ReceiveBuffer, 0, RevLen));
+                char[] chars = new char[m_Decoder.GetCharCount(m_ReceiveBuffer, 0, RevLen)];
+                m_Decoder.GetChars(m_ReceiveBuffer, 0, RevLen, chars, 0);
+                m_sbReceivData.Append(chars);
 
                 strData = m_sbReceivData.ToString();
 
@@ -102,6 +106,11 @@ namespace GALVAFEN.RemoteDisplay
                     //匹配到的一段字符串
                     string temp = mitem.Value;
                     ProcessReceriveData(temp);
+                }
+                // 清掉已处理的消息，未收完的留待下次读取接上
+                if (mc.Count > 0)
+                {
+                    m_sbReceivData.Remove(0, mc[mc.Count - 1].Index + mc[mc.Count - 1].Length);
                 }
             }
             else if (RevLen > BufferSize)
@@ -118,8 +127,6 @@ namespace GALVAFEN.RemoteDisplay
                 return;
             }
 
-            // 清空
-            m_sbReceivData.Clear(); 
             // 接着后续数据
             try {
                 TheStream.BeginRead(m_ReceiveBuffer, 0, m_ReceiveBuffer.Length, OnReceiveData, this);

@@ -90,7 +90,7 @@ namespace GALVAFEN.Utils
 
                 if (!File.Exists(steamPath + "config\\chaperone_info.vrchap"))
                 {
-                    System.IO.File.Copy(@"Assets\chaperone_info.vrchap", steamPath+ "config\\chaperone_info.vrchap");
+                    System.IO.File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Assets\chaperone_info.vrchap"), steamPath+ "config\\chaperone_info.vrchap");
                 }
             }
             catch (Exception)

@@ -8,10 +8,9 @@ namespace GALVAFEN.Utils
     {
         public static string[] Split(string Data)
         {
-            // Split returns the text between matches. The matched msgtype objects are dropped
-            // because the group is non-capturing.
+            // Returns each msgtype object in the order received; text between them is dropped.
             Regex rgx = new Regex("\\{\"msgtype.+?(?:\"\\})+");
-            return rgx.Split(Data);
+            return rgx.Matches(Data).Cast<Match>().Select(m => m.Value).ToArray();
         }
 
         public static string SubMinString(string data, int MaxChar)

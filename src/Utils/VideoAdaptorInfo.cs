@@ -12,12 +12,15 @@ namespace GALVAFEN.Utils
         /// </summary>
         public static bool Is5700DisplayCard()
         {
-            ManagementObjectSearcher mos = new ManagementObjectSearcher("select * from Win32_VideoController");
-            foreach (ManagementObject mo in mos.Get())
+            using (ManagementObjectSearcher mos = new ManagementObjectSearcher("select * from Win32_VideoController"))
+            using (ManagementObjectCollection moc = mos.Get())
             {
-                if ((mo["Name"] as string).ToLower().Contains("5700"))
+                foreach (ManagementObject mo in moc)
                 {
-                    return true;
+                    if ((mo["Name"] as string).ToLower().Contains("5700"))
+                    {
+                        return true;
+                    }
                 }
             }
             return false;
