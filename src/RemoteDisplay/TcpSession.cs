@@ -272,7 +272,7 @@ namespace GALVAFEN.RemoteDisplay
                 return false;
             }
 
-            var Msg = Encoding.Default.GetBytes(Data);
+            var Msg = Encoding.UTF8.GetBytes(Data);
             try
             {
                 TheStream.BeginWrite(Msg, 0, Msg.Length, OnWriteWork, this);
