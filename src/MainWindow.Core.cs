@@ -453,13 +453,15 @@ namespace GALVAFEN
                     foreach (Process p in processes)
                     {
                         Console.WriteLine(p.ProcessName);
-                        p.Kill();
+                        // One may have exited while the dialog was open.
+                        if (!p.HasExited) p.Kill();
                     }
                     //VALREVIO_ASSISTANT
                     foreach (Process p in processes1)
                     {
                         Console.WriteLine(p.ProcessName);
-                        p.Kill();
+                        // One may have exited while the dialog was open.
+                        if (!p.HasExited) p.Kill();
                     }
 
                 }
@@ -918,14 +920,19 @@ namespace GALVAFEN
                     // The query is sent as a POST with an empty form body.
                     var content = new FormUrlEncodedContent(values);
                     var response = await client.PostAsync("https://appservices.vrhome.example/galvafen/pchGraphicsCard/queryPchGraphicsCardInfo", content);
+                    // An error reply is not a list, so it must not replace the cached one.
+                    if (!response.IsSuccessStatusCode)
+                    {
+                        return "";
+                    }
                     var responseString = await response.Content.ReadAsStringAsync();
                     return responseString;
                 }
             }
             catch (Exception)
             {
-                // Any network or read failure yields an empty string, and the continuation treats
-                // that as nothing to write.
+                // Any network or read failure yields an empty string, as an error status does, and
+                // the continuation treats that as nothing to write.
                 return "";
             }
 

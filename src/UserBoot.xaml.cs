@@ -349,9 +349,9 @@ namespace GALVAFEN
 
 
             // A failed check is shown as a message, and the guide still moves on to the result
-            // page.
+            // page, where the button offers the check again.
             try { JianCe(); }
-            catch (Exception ex) { MessageBox.Show(ex.Message); }
+            catch (Exception ex) { MessageBox.Show(ex.Message); index2next.Content = System.Windows.Application.Current.Resources["UserBoot2_9"] as string; }
             // Index 2 is TAB3, the result page for the environment check.
             tab.SelectedIndex = 2;
             SetPage(1);
@@ -945,7 +945,8 @@ namespace GALVAFEN
 
         private void Button_Click_6(object sender, RoutedEventArgs e)
         {
-            this.tab.SelectedIndex = 16;
+            // Only the controller page (15) leads here, so Back returns to it.
+            this.tab.SelectedIndex = 15;
         }
 
         private void Button_Click_7(object sender, RoutedEventArgs e)

@@ -300,10 +300,12 @@ namespace GALVAFEN
 
             // The UI flips to disconnected only on the eighth call. With the one-second ALVR timer
             // that is about eight seconds of failed polls, which rides out short drops. The
-            // counter restarts only here.
+            // counter restarts only here. The device counts as connected no longer, so the guide
+            // does not take it for a live session.
             if (DisConnectCount > 7)
             {
                 this.ShowValrevioConnectUI(EButtonShowStatus.eDisConnected);
+                CurrentConnectedDev = null;
                 DisConnectCount = 0;
             }
         }

@@ -13,7 +13,8 @@ namespace GALVAFEN.Dialogs
     {
         /// <summary>
         /// Only one guide window exists. CreateInstance builds it lazily, and the close button only
-        /// hides it, so the same instance and its animations are reused.
+        /// hides it, so the same instance and its animations are reused. Closed any other way, the
+        /// next CreateInstance builds a new one.
         /// </summary>
         private static EquipmentCourse _Singleton = null;
         private static object SingletonLock = new Object();
@@ -55,7 +56,7 @@ namespace GALVAFEN.Dialogs
             gifbiaogao.Width = 410;
             gifbiaogao.Height = 230;
             gif_biaogao.Content = gifbiaogao;
-
+            this.Closed += (s, e) => _Singleton = null;
         }
 
 
