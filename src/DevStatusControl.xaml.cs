@@ -83,8 +83,8 @@ namespace GALVAFEN
         private void ClearAllBattery()
         {
             // Raised outside the control's own handlers, so it runs on the UI thread via the
-            // dispatcher. The last reported type is forgotten, so the next connect report redraws and
-            // battery readings wait for it.
+            // dispatcher. The last reported type is forgotten, so the next connect report redraws
+            // and battery readings wait for it.
             m_PreConnectedDevice = ENoloDeviceType.eUnknownDevice;
             this.Dispatcher.Invoke(() =>
             {
